@@ -12,7 +12,7 @@ namespace RPQ.Export
             var asm = typeof(LogoTorlelin).Assembly;
             // Takes the first resource whose name contains the text, ignoring case, so the
             // namespace prefix does not matter.
-            var recurso = asm.GetManifestResourceNames().FirstOrDefault(n => n.Contains("logo_torlelin", System.StringComparison.OrdinalIgnoreCase));
+            var recurso = asm.GetManifestResourceNames().FirstOrDefault(n => n.IndexOf("logo_torlelin", System.StringComparison.OrdinalIgnoreCase) >= 0);
             // With no such resource the caller gets null, and the report is built without a
             // picture.
             if (recurso == null) return null;

@@ -5,6 +5,5 @@ internal static class ApplicationConfiguration
         Application.EnableVisualStyles();
         // Must run before any form is created, or Windows Forms throws.
         Application.SetCompatibleTextRenderingDefault(false);
-        Application.SetHighDpiMode(HighDpiMode.SystemAware);
     }
 }

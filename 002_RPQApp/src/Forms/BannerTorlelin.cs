@@ -67,7 +67,7 @@ public static class BannerTorlelin
     {
         var asm = typeof(BannerTorlelin).Assembly;
         var recurso = asm.GetManifestResourceNames()
-            .FirstOrDefault(n => n.Contains("logo_torlelin", StringComparison.OrdinalIgnoreCase));
+            .FirstOrDefault(n => n.IndexOf("logo_torlelin", StringComparison.OrdinalIgnoreCase) >= 0);
         if (recurso == null) return null;
         using var stream = asm.GetManifestResourceStream(recurso)!;
         return Image.FromStream(stream);

@@ -96,7 +96,7 @@ public class FormHistorial : Form
         var todas = _practicas.ObtenerTodas();
         var porInstitucion = todas.GroupBy(p => p.InstitucionId).ToDictionary(g => g.Key, g => g.ToList());
 
-        foreach (var (institucionId, grid) in _grids)
+        foreach (var (institucionId, grid) in _grids.Select(p => (p.Key, p.Value)))
         {
             // An institution without practices gets an empty list, so its grid is cleared and its
             // tab reads (0).

@@ -43,11 +43,11 @@ public class EstadisticasService : IEstadisticasService
 
         // Se recorren TODAS las enum (no solo las que aparecen) para que el gráfico siempre
         // muestre todos los ítems, aunque la cantidad del residente sea 0.
-        var porVia = Enum.GetValues<ViaAbordaje>()
+        var porVia = Enum.GetValues(typeof(ViaAbordaje)).Cast<ViaAbordaje>()
             .Select(v => new ConteoItem(v.Descripcion(), practicas.Count(p => p.ViaAbordaje == v)))
             .ToList();
 
-        var porActuacion = Enum.GetValues<Actuacion>()
+        var porActuacion = Enum.GetValues(typeof(Actuacion)).Cast<Actuacion>()
             .Select(a => new ConteoItem(a.Descripcion(), practicas.Count(p => p.Actuacion == a)))
             .ToList();
 

@@ -166,8 +166,6 @@ namespace RPQ.Repository.Migrations
                         .HasForeignKey("ResidenteId")
                         .OnDelete(DeleteBehavior.Cascade)
                         .IsRequired();
-
-                    b.Navigation("Residente");
                 });
 
             modelBuilder.Entity("RPQ.Domain.Entities.Practica", b =>
@@ -189,17 +187,10 @@ namespace RPQ.Repository.Migrations
                         .HasForeignKey("ResidenteId")
                         .OnDelete(DeleteBehavior.Cascade)
                         .IsRequired();
-
-                    b.Navigation("Cirugia");
-
-                    b.Navigation("Institucion");
-
-                    b.Navigation("Residente");
                 });
 
             modelBuilder.Entity("RPQ.Domain.Entities.Residente", b =>
                 {
-                    b.Navigation("Instituciones");
                 });
 #pragma warning restore 612, 618
         }
