@@ -35,6 +35,9 @@ public class FormAltaPractica : Form
         _nomenclador = nomenclador;
         _practicas = practicas;
 
+        // Each combo gets its own binding context, so its list is bound at once, before the
+        // selections below and in CargarParaEdicion; under Mono, binding later resets them.
+        _cboInstitucion.BindingContext = new BindingContext();
         _cboInstitucion.DisplayMember = "Texto";
         // Only the current resident's institutions are offered.
         _cboInstitucion.DataSource = residentes.ObtenerInstituciones(sesion.ResidenteId)
@@ -67,6 +70,7 @@ public class FormAltaPractica : Form
         _cboCirugia.AutoCompleteMode = AutoCompleteMode.SuggestAppend;
         _cboCirugia.AutoCompleteSource = AutoCompleteSource.ListItems;
         _cboCirugia.DisplayMember = "Texto";
+        _cboCirugia.BindingContext = new BindingContext();
         _cboCirugia.DataSource = items;
         // Binding a data source selects the first item. Clearing the index and the text makes the
         // form open with no surgery chosen, which forces an explicit pick.
@@ -89,7 +93,7 @@ public class FormAltaPractica : Form
             AutoSize = true,
             AutoSizeMode = AutoSizeMode.GrowAndShrink,
             Padding = new Padding(16),
-            Dock = DockStyle.Top
+            Dock = DockStyle.Fill
         };
 
         Fila(layout, "Institución:", _cboInstitucion, 0);

@@ -85,7 +85,27 @@ public class FormHistorial : Form
         };
         // Double-clicks on the header report RowIndex -1 and are ignored.
         grid.CellDoubleClick += (_, e) => { if (e.RowIndex >= 0) EditarSeleccionada(); };
+        // Mono binds the grid again when its handle is created, which regenerates the columns, so
+        // the columns are formatted after every binding.
+        grid.DataBindingComplete += (_, _) => FormatearColumnas(grid);
         return grid;
+    }
+
+    private static void FormatearColumnas(DataGridView grid)
+    {
+        // Columns are generated from the Fila property names, so these lookups use those
+        // names. Renaming a property drops its formatting without any error.
+        if (grid.Columns["Id"] is { } idCol) idCol.Visible = false;
+        if (grid.Columns["Fecha"] is { } fCol)
+        {
+            fCol.DefaultCellStyle.Format = "dd/MM/yyyy";
+            fCol.AutoSizeMode = DataGridViewAutoSizeColumnMode.None;
+            fCol.Width = 90;
+        }
+        // Fill weights are relative to the default of 100, so the surgery column gets 2.2
+        // times the width of a plain column.
+        if (grid.Columns["Cirugia"] is { } cCol) cCol.FillWeight = 220;
+        if (grid.Columns["Diagnostico"] is { } dCol) dCol.FillWeight = 160;
     }
 
     /// <summary>Recarga todas las pestañas agrupando por institución.</summary>
@@ -112,20 +132,6 @@ public class FormHistorial : Form
                 Actuacion = p.Actuacion.Descripcion(),
                 Diagnostico = p.Diagnostico
             }).ToList();
-
-            // Columns are generated from the Fila property names, so these lookups use those
-            // names. Renaming a property drops its formatting without any error.
-            if (grid.Columns["Id"] is { } idCol) idCol.Visible = false;
-            if (grid.Columns["Fecha"] is { } fCol)
-            {
-                fCol.DefaultCellStyle.Format = "dd/MM/yyyy";
-                fCol.AutoSizeMode = DataGridViewAutoSizeColumnMode.None;
-                fCol.Width = 90;
-            }
-            // Fill weights are relative to the default of 100, so the surgery column gets 2.2
-            // times the width of a plain column.
-            if (grid.Columns["Cirugia"] is { } cCol) cCol.FillWeight = 220;
-            if (grid.Columns["Diagnostico"] is { } dCol) dCol.FillWeight = 160;
 
             // Contador en el título de la pestaña
             var tabIdx = _tabs.TabPages.Cast<TabPage>().ToList().FindIndex(t => (int?)t.Tag == institucionId);

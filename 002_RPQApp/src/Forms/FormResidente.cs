@@ -73,7 +73,7 @@ public class FormResidente : Form
         filaNueva.Controls.Add(_txtInstitucion);
         filaNueva.Controls.Add(btnAgregarInst);
 
-        var panelInst = new FlowLayoutPanel { FlowDirection = FlowDirection.TopDown, AutoSize = true };
+        var panelInst = new FlowLayoutPanel { FlowDirection = FlowDirection.TopDown, AutoSize = true, WrapContents = false };
         panelInst.Controls.Add(new Label
         {
             Text = "Instituciones donde rota (al menos una):",
@@ -81,7 +81,7 @@ public class FormResidente : Form
             Margin = new Padding(0, 4, 0, 2)
         });
         panelInst.Controls.Add(filaNueva);
-        var filaLista = new FlowLayoutPanel { FlowDirection = FlowDirection.LeftToRight, AutoSize = true };
+        var filaLista = new FlowLayoutPanel { FlowDirection = FlowDirection.LeftToRight, AutoSize = true, WrapContents = false };
         filaLista.Controls.Add(_lstInstituciones);
         filaLista.Controls.Add(btnQuitarInst);
         panelInst.Controls.Add(filaLista);

@@ -18,6 +18,8 @@ public static class ComboHelper
     public static void CargarEnum<T>(ComboBox combo) where T : Enum
     {
         combo.DropDownStyle = ComboBoxStyle.DropDownList;
+        // Bound at once, so a later SeleccionarEnum is not reset when the form binds its controls.
+        combo.BindingContext = new BindingContext();
         combo.DisplayMember = nameof(ItemCombo<T>.Texto);
         combo.DataSource = Enum.GetValues(typeof(T))
             .Cast<T>()
