@@ -68,6 +68,25 @@ public sealed class Programa : IDisposable
         return practica;
     }
 
+    /// <summary>The controls inside a form or panel, at every depth.</summary>
+    public static IEnumerable<Control> Controles(Control padre)
+        => padre.Controls.Cast<Control>().SelectMany(c => Controles(c).Prepend(c));
+
+    public static Button Boton(Control padre, string texto) => Controles(padre).OfType<Button>().Single(b => b.Text == texto);
+
+    /// <summary>Runs accion on the dialog of type T once its modal loop shows it.</summary>
+    public static void AlAbrir<T>(Action<T> accion) where T : Form
+    {
+        var reloj = new System.Windows.Forms.Timer { Interval = 50 };
+        reloj.Tick += (_, _) =>
+        {
+            if (Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible) is not { } dialogo) return;
+            reloj.Dispose();
+            accion(dialogo);
+        };
+        reloj.Start();
+    }
+
     public void Dispose()
     {
         _scope.Dispose();

@@ -1,3 +1,4 @@
+using RPQ.App.Forms;
 using RPQ.Domain.Entities;
 using RPQ.Domain.Enums;
 using RPQ.Services;
@@ -58,6 +59,38 @@ public class ResidentesYPracticasTests
         Assert.Equal(new[] { "Hospital Norte", "Sanatorio Este" }, residentes.ObtenerInstituciones(ana.Id).Select(i => i.Nombre));
     }
 
+    [Theory]
+    [InlineData("Editar…")]
+    [InlineData("✏️  Editar mis datos")]
+    public void EditarResidente_LaInstitucionAgregadaAntesDeCancelarSeVeAlEditarDeNuevo(string editar)
+    {
+        using var programa = new Programa();
+        programa.Entrar("Ana Pérez", "Hospital Norte");
+        // The session's resident as the selector hands it on: read from the list, untracked.
+        programa.Get<SesionActual>().Residente = programa.Get<IResidenteService>().ObtenerTodos().Single();
+        using Form pantalla = editar == "Editar…" ? programa.Get<FormSeleccionResidente>() : programa.Get<FormPrincipal>();
+        pantalla.Show();
+        foreach (var lista in Programa.Controles(pantalla).OfType<ListBox>()) lista.SelectedIndex = 0;
+
+        Programa.AlAbrir<FormResidente>(dialogo =>
+        {
+            var agregar = Programa.Boton(dialogo, "Agregar");
+            agregar.Parent.Controls.OfType<TextBox>().Single().Text = "Clínica Sur";
+            agregar.PerformClick();
+            Programa.Boton(dialogo, "Cancelar").PerformClick();
+        });
+        Programa.Boton(pantalla, editar).PerformClick();
+        var listadas = new List<string>();
+        Programa.AlAbrir<FormResidente>(dialogo =>
+        {
+            listadas.AddRange(Programa.Controles(dialogo).OfType<ListBox>().Single().Items.Cast<object>().Select(i => i.ToString()));
+            Programa.Boton(dialogo, "Cancelar").PerformClick();
+        });
+        Programa.Boton(pantalla, editar).PerformClick();
+
+        Assert.Equal(new[] { "Clínica Sur", "Hospital Norte" }, listadas);
+    }
+
     [Fact]
     public void RegistrarPractica_LaGuardaParaElResidenteDeLaSesionConSuCirugia()
     {
@@ -94,6 +127,18 @@ public class ResidentesYPracticasTests
 
         practicas.Eliminar(nueva.Id);
         Assert.Equal(vieja.Id, practicas.ObtenerTodas().Single().Id);
+    }
+
+    [Fact]
+    public void NuevaPractica_ElDialogoAbreSinCirugiaElegida()
+    {
+        using var programa = new Programa();
+        programa.Entrar("Ana Pérez", "Hospital Norte");
+        using var alta = programa.Get<FormAltaPractica>();
+        alta.Show();
+
+        var cirugia = Programa.Controles(alta).OfType<ComboBox>().Single(c => c.DropDownStyle == ComboBoxStyle.DropDown);
+        Assert.Equal((-1, ""), (cirugia.SelectedIndex, cirugia.Text));
     }
 
     [Fact]

@@ -69,7 +69,8 @@ public static class BannerTorlelin
         var recurso = asm.GetManifestResourceNames()
             .FirstOrDefault(n => n.IndexOf("logo_torlelin", StringComparison.OrdinalIgnoreCase) >= 0);
         if (recurso == null) return null;
-        using var stream = asm.GetManifestResourceStream(recurso)!;
+        // The stream stays open: GDI+ reads the image from it for as long as the image lives.
+        var stream = asm.GetManifestResourceStream(recurso)!;
         return Image.FromStream(stream);
     }
 }

@@ -116,13 +116,17 @@ public class FormPrincipal : Form
         if (_sesion.Residente is null) return;
         using var dlg = _sp.GetRequiredService<FormResidente>();
         dlg.CargarParaEdicion(_sesion.Residente);
-        // The session changes only on OK with a result. The labels do not follow the session by
-        // themselves, so the header is refreshed by hand.
+        // The session's resident is replaced only on OK with a result. The labels do not follow
+        // the session by themselves, so the header is refreshed by hand.
         if (dlg.ShowDialog(this) == DialogResult.OK && dlg.Resultado is not null)
         {
             _sesion.Residente = dlg.Resultado;
             RefrescarEncabezado();
         }
+        // Institutions added before a Cancel were already saved, so the session reads them again.
+        else
+            _sesion.Residente.Instituciones = _sp.GetRequiredService<IResidenteService>()
+                .ObtenerInstituciones(_sesion.Residente.Id).ToList();
     }
 
     /// <summary>

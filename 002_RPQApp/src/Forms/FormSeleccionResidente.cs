@@ -129,9 +129,9 @@ public class FormSeleccionResidente : Form
         }
         using var frm = _sp.GetRequiredService<FormResidente>();
         frm.CargarParaEdicion(r);
-        // It reloads only on OK, keeping the edited residente selected. Institutions added before
-        // a Cancel were already saved.
-        if (frm.ShowDialog(this) == DialogResult.OK)
-            Recargar(seleccionarId: r.Id);
+        // It reloads on OK and on Cancel alike, keeping the edited residente selected:
+        // institutions added before a Cancel were already saved.
+        frm.ShowDialog(this);
+        Recargar(seleccionarId: r.Id);
     }
 }
