@@ -4,10 +4,6 @@ using RPQ.App.Forms;
 using RPQ.Repository;
 using RPQ.Services;
 using RPQ.Services.Interfaces;
-using Application = System.Windows.Forms.Application;
-using MessageBox = System.Windows.Forms.MessageBox;
-using MessageBoxButtons = System.Windows.Forms.MessageBoxButtons;
-using MessageBoxIcon = System.Windows.Forms.MessageBoxIcon;
 
 namespace RPQ.App;
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using ClosedXML.Excel;
@@ -174,7 +175,7 @@ namespace RPQ.Export
             ws.SheetView.FreezeRows(5);
         }
 
-        private static int Cuadro(IXLWorksheet ws, int fila, string titulo, System.Collections.Generic.IReadOnlyList<ConteoItem> datos)
+        private static int Cuadro(IXLWorksheet ws, int fila, string titulo, IReadOnlyList<ConteoItem> datos)
         {
             ws.Cell(fila, 1).Value = titulo;
             ws.Cell(fila, 1).Style.Font.Bold = true;

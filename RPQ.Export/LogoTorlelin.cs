@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -12,7 +13,7 @@ namespace RPQ.Export
             var asm = typeof(LogoTorlelin).Assembly;
             // Takes the first resource whose name contains the text, ignoring case, so the
             // namespace prefix does not matter.
-            var recurso = asm.GetManifestResourceNames().FirstOrDefault(n => n.IndexOf("logo_torlelin", System.StringComparison.OrdinalIgnoreCase) >= 0);
+            var recurso = asm.GetManifestResourceNames().FirstOrDefault(n => n.IndexOf("logo_torlelin", StringComparison.OrdinalIgnoreCase) >= 0);
             // With no such resource the caller gets null, and the report is built without a
             // picture.
             if (recurso == null) return null;

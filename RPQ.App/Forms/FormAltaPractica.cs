@@ -1,4 +1,6 @@
 using System.Windows.Forms;
+using RPQ.Domain.Entities;
+using RPQ.Domain.Enums;
 using RPQ.Services;
 using RPQ.Services.Interfaces;
 
@@ -41,7 +43,7 @@ public class FormAltaPractica : Form
         _cboInstitucion.DisplayMember = "Texto";
         // Only the current resident's institutions are offered.
         _cboInstitucion.DataSource = residentes.ObtenerInstituciones(sesion.ResidenteId)
-            .Select(i => new ItemCombo<RPQ.Domain.Entities.Institucion> { Valor = i, Texto = i.Nombre })
+            .Select(i => new ItemCombo<Institucion> { Valor = i, Texto = i.Nombre })
             .ToList();
 
         Text = "Nueva práctica";
@@ -58,7 +60,7 @@ public class FormAltaPractica : Form
         // apart.
         var items = _nomenclador.ObtenerTodos()
             .OrderBy(i => i.Descripcion, StringComparer.CurrentCultureIgnoreCase)
-            .Select(i => new ItemCombo<RPQ.Domain.Entities.NomencladorItem>
+            .Select(i => new ItemCombo<NomencladorItem>
             {
                 Valor = i,
                 Texto = i.Descripcion + " (" + i.Codigo + ")"
@@ -80,8 +82,8 @@ public class FormAltaPractica : Form
         // constructor's last line sets the label instead.
         _cboCirugia.SelectedIndexChanged += (_, _) => ActualizarDerivado();
 
-        ComboHelper.CargarEnum<RPQ.Domain.Enums.ViaAbordaje>(_cboVia);
-        ComboHelper.CargarEnum<RPQ.Domain.Enums.Actuacion>(_cboActuacion);
+        ComboHelper.CargarEnum<ViaAbordaje>(_cboVia);
+        ComboHelper.CargarEnum<Actuacion>(_cboActuacion);
 
         var btnGuardar = new Button { Text = "Guardar", AutoSize = true };
         btnGuardar.Click += (_, _) => Guardar();
@@ -120,7 +122,7 @@ public class FormAltaPractica : Form
     }
 
     /// <summary>Carga los datos de una práctica existente para corregirla.</summary>
-    public void CargarParaEdicion(RPQ.Domain.Entities.Practica p)
+    public void CargarParaEdicion(Practica p)
     {
         _idEnEdicion = p.Id;
         Text = "Editar práctica";
@@ -131,18 +133,18 @@ public class FormAltaPractica : Form
 
         // If no item matches, the institution stays on whatever the data source selected first,
         // and the surgery stays empty.
-        foreach (ItemCombo<RPQ.Domain.Entities.Institucion> item in _cboInstitucion.Items)
+        foreach (ItemCombo<Institucion> item in _cboInstitucion.Items)
             if (item.Valor.Id == p.InstitucionId) { _cboInstitucion.SelectedItem = item; break; }
 
-        foreach (ItemCombo<RPQ.Domain.Entities.NomencladorItem> item in _cboCirugia.Items)
+        foreach (ItemCombo<NomencladorItem> item in _cboCirugia.Items)
             if (item.Valor.Codigo == p.CodigoCirugia) { _cboCirugia.SelectedItem = item; break; }
 
         // Covers the case where no surgery matched and SelectedIndexChanged never fired.
         ActualizarDerivado();
     }
 
-    private RPQ.Domain.Entities.NomencladorItem? CirugiaSeleccionada()
-        => (_cboCirugia.SelectedItem as ItemCombo<RPQ.Domain.Entities.NomencladorItem>)?.Valor;
+    private NomencladorItem? CirugiaSeleccionada()
+        => (_cboCirugia.SelectedItem as ItemCombo<NomencladorItem>)?.Valor;
 
     /// <summary>
     /// Muestra nivel y especialidad del nomenclador para que el residente los
@@ -168,22 +170,22 @@ public class FormAltaPractica : Form
             return;
         }
 
-        if (_cboInstitucion.SelectedItem is not ItemCombo<RPQ.Domain.Entities.Institucion> inst)
+        if (_cboInstitucion.SelectedItem is not ItemCombo<Institucion> inst)
         {
             MessageBox.Show("Seleccioná la institución.", "Falta la institución",
                 MessageBoxButtons.OK, MessageBoxIcon.Warning);
             return;
         }
 
-        var p = new RPQ.Domain.Entities.Practica
+        var p = new Practica
         {
             Id = _idEnEdicion ?? 0,
             InstitucionId = inst.Valor.Id,
             Fecha = _dtpFecha.Value.Date,
             Diagnostico = _txtDiagnostico.Text,
             CodigoCirugia = cirugia.Codigo,
-            ViaAbordaje = ComboHelper.ValorSeleccionado<RPQ.Domain.Enums.ViaAbordaje>(_cboVia),
-            Actuacion = ComboHelper.ValorSeleccionado<RPQ.Domain.Enums.Actuacion>(_cboActuacion)
+            ViaAbordaje = ComboHelper.ValorSeleccionado<ViaAbordaje>(_cboVia),
+            Actuacion = ComboHelper.ValorSeleccionado<Actuacion>(_cboActuacion)
         };
 
         try
