@@ -8,7 +8,7 @@ namespace RPQ.App.Forms;
 /// <summary>
 /// Estadísticas personales: totales generales y por cada institución donde trabajó el residente,
 /// con desgloses por nivel, especialidad, vía de abordaje y actuación.
-/// Vista de solo lectura (spec §4.3.3).
+/// Vista de solo lectura.
 /// </summary>
 public class FormEstadisticas : Form
 {

@@ -8,7 +8,7 @@ namespace RPQ.App.Forms;
 
 /// <summary>
 /// Historial de prácticas del residente, una pestaña por institución.
-/// Permite alta, edición y borrado (spec §4.3.2).
+/// Permite alta, edición y borrado.
 /// </summary>
 public class FormHistorial : Form
 {

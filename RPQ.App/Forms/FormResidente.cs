@@ -10,11 +10,11 @@ namespace RPQ.App.Forms;
 /// </summary>
 public class FormResidente : Form
 {
+    private readonly IResidenteService _residentes;
     /// <summary>
     /// Stays null for a new residente; only CargarParaEdicion sets it. It decides whether
     /// institutions are saved at once and whether Guardar updates or registers.
     /// </summary>
-    private readonly IResidenteService _residentes;
     private int? _idEnEdicion;
 
     public Residente? Resultado { get; private set; }
