@@ -13,7 +13,7 @@ public class FormPrincipal : Form
     private readonly IServiceProvider _sp;
     private readonly SesionActual _sesion;
     private readonly Label _lblResidente = new() { AutoSize = true, Font = new Font("Segoe UI", 12f, FontStyle.Bold) };
-    private readonly Label _lblInstitucion = new() { AutoSize = true, ForeColor = SystemColors.GrayText };
+    private readonly Label _lblMatriculaDni = new() { AutoSize = true, ForeColor = SystemColors.GrayText };
 
     public FormPrincipal(IServiceProvider sp, SesionActual sesion)
     {
@@ -31,9 +31,9 @@ public class FormPrincipal : Form
         // Encabezado: residente activo
         var encabezado = new Panel { Dock = DockStyle.Top, Height = 60, Padding = new Padding(24, 10, 24, 8) };
         _lblResidente.Location = new Point(24, 10);
-        _lblInstitucion.Location = new Point(24, 36);
+        _lblMatriculaDni.Location = new Point(24, 36);
         encabezado.Controls.Add(_lblResidente);
-        encabezado.Controls.Add(_lblInstitucion);
+        encabezado.Controls.Add(_lblMatriculaDni);
 
         // Acciones principales (apiladas verticalmente)
         var acciones = new TableLayoutPanel
@@ -84,7 +84,7 @@ public class FormPrincipal : Form
         _lblResidente.Text = r?.Nombre ?? "";
         // Blank fields are dropped before joining, so the separator only appears between two
         // values: "Mat. 123   ·   DNI 456", or just "DNI 456".
-        _lblInstitucion.Text = r is null
+        _lblMatriculaDni.Text = r is null
             ? ""
             : string.Join("   ·   ", new[] {
                 string.IsNullOrWhiteSpace(r.Matricula) ? null : "Mat. " + r.Matricula,
